@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace ppcmpdc
+namespace ppcmpdc.Playlist
 {
     /// <summary>
     /// Button row for editing the playlist. Each button raises its own event, with this panel as

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace ppcmpdc
+namespace ppcmpdc.Playlist
 {
     /// <summary>
     /// Title bar that shows a centered "Playlist" over a tiled background, with a clear button

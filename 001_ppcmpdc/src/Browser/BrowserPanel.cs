@@ -321,7 +321,7 @@ namespace ppcmpdc.Browser
 				switch(status) {
 					case Status.Artists:
 					    string selectedArtist = this.kListControl1.SelectedItem.Text;
-					    MainForm1.zmpClient.artist += selectedArtist;
+					    MainForm1.zmpClient.add_artist(selectedArtist);
 						break;
 					case Status.Albums:
 					    string selectedAlbum = this.kListControl1.SelectedItem.Text;
@@ -345,7 +345,7 @@ namespace ppcmpdc.Browser
 				case Status.Artists:
 					break;
 				case Status.Albums:
-					MainForm1.zmpClient.artist += currentArtist;
+					MainForm1.zmpClient.add_artist(currentArtist);
 					break;
 				case Status.Songs:
                    	MainForm1.zmpClient.add_album(currentArtist, currentAlbum);
