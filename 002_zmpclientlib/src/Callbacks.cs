@@ -138,6 +138,9 @@ namespace zmpclientlib
             {
                 MemoryStream ms = new MemoryStream(bytes);
                 Image image = new Bitmap(ms);
+                // Mono defers the error of bytes that aren't an image to the Bitmap's first use,
+                // so its size is read here, inside the try.
+                Size size = image.Size;
                 return image;
             }
             catch (Exception)

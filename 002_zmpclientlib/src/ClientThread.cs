@@ -102,6 +102,8 @@ namespace zmpclientlib
                     networkStream = new NetworkStream(clientSocket);
                     // update connection state flag
                     connected = true;
+                    // a stop request of an earlier connection must not end this one
+                    stopRequested = false;
                     // start communication thread
                     start();
                 }
@@ -188,7 +190,8 @@ namespace zmpclientlib
         {
             // Only queues the command; it is written by the communications thread on its next
             // pass, within about 200 ms.
-            requests.Add(command);
+            // the communications thread takes from the same list
+            lock (requests) requests.Add(command);
         }
 
         /// <summary>
@@ -231,8 +234,8 @@ namespace zmpclientlib
                 {
                     // set multi-usage flags
                     bool responseReceived = false;
-                    // handle requests
-                    while (requests.Count > 0)
+                    // handle requests, while no other thread adds to them
+                    lock (requests) while (requests.Count > 0)
                     {
                         // get the command
                         Command command = requests[0];

@@ -78,6 +78,8 @@ namespace zmpserver
                         return;
                     }
                     string[] fields = encoding.GetString(payload).Split('\t');
+                    // one line a request, so a run shows what the client asked
+                    Console.WriteLine(string.Join(" ", fields));
                     byte[] reply;
                     lock (sync)
                     {
