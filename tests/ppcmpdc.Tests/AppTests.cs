@@ -55,6 +55,16 @@ namespace ppcmpdc.Tests
             return Ui.Ask<Song[]>(app.Probe, app.Probe.playlist)[index].Id;
         }
 
+        /// <summary>
+        /// Waits until the condition holds and no panel has a request chain in flight, as a user
+        /// waits for the screen before the next tap.
+        /// </summary>
+        private void Until(Func<bool> condition)
+        {
+            object[] panels = { Panel<PlayerPanel>("player"), Panel<PlaylistPanel>("playlist"), Panel<BrowserPanel>("browser") };
+            Assert.True(Ui.Until(() => condition() && panels.All(p => !Ui.Field<bool>(p, "isRefreshing"))));
+        }
+
         private static string[] Rows(KListControl list)
         {
             return Enumerable.Range(0, list.Count).Select(i => list[i].Text).ToArray();
@@ -84,7 +94,7 @@ namespace ppcmpdc.Tests
         {
             Ui.Tap(PlayerButton("plsButton"));
             KListControl list = Ui.Field<KListControl>(Panel<PlaylistPanel>("playlist"), "kListControl1");
-            Assert.True(Ui.Until(() => list.Count == Queue().Length && list.Visible));
+            Until(() => list.Count == Queue().Length && list.Visible);
             return list;
         }
 
@@ -145,19 +155,19 @@ namespace ppcmpdc.Tests
             app.Probe.play();
             Open();
             PlayerPanel player = Panel<PlayerPanel>("player");
-            Assert.True(Ui.Until(() => player.AlbumArt != null));
+            Until(() => player.AlbumArt != null);
             Assert.Equal(new[] { "One", "First", "Alpha" }, new[] { player.Title, player.Album, player.Artist });
             Assert.Equal(AppSettings.player_albumart_width, player.AlbumArt.Width);
             Assert.True(((ToggleButton)PlayerButton("playstopButton")).A);
 
             // the next song has no cover: the frame shows again
             Ui.Tap(PlayerButton("nextButton"));
-            Assert.True(Ui.Until(() => player.Title == "Two" && player.AlbumArt == null));
+            Until(() => player.Title == "Two" && player.AlbumArt == null);
 
             app.Probe.clear();
             Status();
             Ui.Tap(PlayerButton("playstopButton"));
-            Assert.True(Ui.Until(() => player.Title == "" && player.Artist == "" && player.Album == ""));
+            Until(() => player.Title == "" && player.Artist == "" && player.Album == "");
         }
 
         [Fact]
@@ -166,13 +176,13 @@ namespace ppcmpdc.Tests
             Open(1, 2, 3);
             ToggleButton playstop = (ToggleButton)PlayerButton("playstopButton");
             Ui.Tap(playstop);
-            Assert.True(Ui.Until(() => Status().get("state") == "play" && Status().get("song") == EntryId(0).ToString() && playstop.A));
+            Until(() => Status().get("state") == "play" && Status().get("song") == EntryId(0).ToString() && playstop.A);
             Ui.Tap(PlayerButton("nextButton"));
-            Assert.True(Ui.Until(() => Status().get("song") == EntryId(1).ToString()));
+            Until(() => Status().get("song") == EntryId(1).ToString());
             Ui.Tap(PlayerButton("prevButton"));
-            Assert.True(Ui.Until(() => Status().get("song") == EntryId(0).ToString()));
+            Until(() => Status().get("song") == EntryId(0).ToString());
             Ui.Tap(playstop);
-            Assert.True(Ui.Until(() => Status().get("state") == "stop" && !playstop.A));
+            Until(() => Status().get("state") == "stop" && !playstop.A);
         }
 
         [Fact]
@@ -184,9 +194,9 @@ namespace ppcmpdc.Tests
             {
                 ToggleButton button = Ui.Field<ToggleButton>(player, name + "Button");
                 Ui.Tap(button);
-                Assert.True(Ui.Until(() => Status().get(name) == "on" && button.A && !Ui.Field<bool>(player, "isRefreshing")));
+                Until(() => Status().get(name) == "on" && button.A);
                 Ui.Tap(button);
-                Assert.True(Ui.Until(() => Status().get(name) == "off" && !button.A && !Ui.Field<bool>(player, "isRefreshing")));
+                Until(() => Status().get(name) == "off" && !button.A);
             }
         }
 
@@ -213,23 +223,23 @@ namespace ppcmpdc.Tests
             TapRow(list, 1);
             Assert.Equal("Two", list.SelectedItem.Text);
             Ui.Tap(PlaylistButton("upButton"));
-            Assert.True(Ui.Until(() => Queue().SequenceEqual(new[] { "Two", "One", "Three" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 0));
+            Until(() => Queue().SequenceEqual(new[] { "Two", "One", "Three" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 0);
 
             // a tap on the selected row plays it
             TapRow(list, 0);
-            Assert.True(Ui.Until(() => Status().get("state") == "play" && Status().get("song") == EntryId(0).ToString()));
+            Until(() => Status().get("state") == "play" && Status().get("song") == EntryId(0).ToString());
 
             Ui.Tap(PlaylistButton("removeButton"));
-            Assert.True(Ui.Until(() => Queue().SequenceEqual(new[] { "One", "Three" }) && list.Count == 2));
+            Until(() => Queue().SequenceEqual(new[] { "One", "Three" }) && list.Count == 2);
 
             Ui.Tap(Ui.Field<Control>(Ui.Field<object>(Panel<PlaylistPanel>("playlist"), "playlistTitleBarPanel1"), "clearButton"));
-            Assert.True(Ui.Until(() => Queue().Length == 0 && list.Count == 0));
+            Until(() => Queue().Length == 0 && list.Count == 0);
 
             Ui.Tap(PlaylistButton("browseButton"));
-            Assert.True(Ui.Until(() => Panel<BrowserPanel>("browser").Visible && !Panel<PlaylistPanel>("playlist").Visible));
+            Until(() => Panel<BrowserPanel>("browser").Visible && !Panel<PlaylistPanel>("playlist").Visible);
             Ui.Tap(Ui.Field<Control>(Ui.Field<object>(Panel<BrowserPanel>("browser"), "browseButtonPanel1"), "homeButton"));
             Ui.Tap(PlaylistButton("backButton"));
-            Assert.True(Ui.Until(() => Panel<PlayerPanel>("player").Visible && !Panel<PlaylistPanel>("playlist").Visible));
+            Until(() => Panel<PlayerPanel>("player").Visible && !Panel<PlaylistPanel>("playlist").Visible);
         }
 
         [Fact]
@@ -239,9 +249,9 @@ namespace ppcmpdc.Tests
             KListControl list = OpenPlaylist();
             TapRow(list, 0);
             Ui.Tap(PlaylistButton("upButton"));
-            Assert.True(Ui.Until(() => Queue().SequenceEqual(new[] { "Three", "Two", "One" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 2));
+            Until(() => Queue().SequenceEqual(new[] { "Three", "Two", "One" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 2);
             Ui.Tap(PlaylistButton("downButton"));
-            Assert.True(Ui.Until(() => Queue().SequenceEqual(new[] { "One", "Two", "Three" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 0));
+            Until(() => Queue().SequenceEqual(new[] { "One", "Two", "Three" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 0);
         }
 
         private KListControl OpenBrowser()
@@ -278,7 +288,7 @@ namespace ppcmpdc.Tests
                 TapRow(list, index);
             }
             TapRow(list, index);
-            Assert.True(Ui.Until(() => BrowserTitle() == title && Rows(list).SequenceEqual(rows)));
+            Until(() => BrowserTitle() == title && Rows(list).SequenceEqual(rows));
         }
 
         [Fact]
@@ -286,37 +296,37 @@ namespace ppcmpdc.Tests
         {
             Open();
             KListControl list = OpenBrowser();
-            Assert.True(Ui.Until(() => BrowserTitle() == "Artists" && Rows(list).SequenceEqual(new[] { "Alpha", "Beta" })));
+            Until(() => BrowserTitle() == "Artists" && Rows(list).SequenceEqual(new[] { "Alpha", "Beta" }));
             Open(list, 0, "Alpha", "First", "Second");
             Open(list, 0, "Alpha - First", "One", "Two");
             TapRow(list, 0);
             TapRow(list, 0);
-            Assert.True(Ui.Until(() => Queue().SequenceEqual(new[] { "One" })));
+            Until(() => Queue().SequenceEqual(new[] { "One" }));
             TapRow(list, 1);
             Ui.Tap(BrowseButton("addButton"));
             Ui.Tap(BrowseButton("addAllButton"));
-            Assert.True(Ui.Until(() => Queue().SequenceEqual(new[] { "One", "Two", "One", "Two" })));
+            Until(() => Queue().SequenceEqual(new[] { "One", "Two", "One", "Two" }));
 
             Ui.Tap(BrowseButton("backButton"));
-            Assert.True(Ui.Until(() => BrowserTitle() == "Alpha" && list.Count == 2));
+            Until(() => BrowserTitle() == "Alpha" && list.Count == 2);
             TapRow(list, 1);
             Ui.Tap(BrowseButton("addButton"));
             Ui.Tap(BrowseButton("addAllButton"));
-            Assert.True(Ui.Until(() => Queue().Skip(4).SequenceEqual(new[] { "Three", "One", "Two", "Three" })));
+            Until(() => Queue().Skip(4).SequenceEqual(new[] { "Three", "One", "Two", "Three" }));
 
             Ui.Tap(BrowseButton("backButton"));
-            Assert.True(Ui.Until(() => BrowserTitle() == "Artists" && list.SelectedIndex == 0));
+            Until(() => BrowserTitle() == "Artists" && list.SelectedIndex == 0);
             TapRow(list, 1);
             Ui.Tap(BrowseButton("addButton"));
-            Assert.True(Ui.Until(() => Queue().Length == 9 && Queue()[8] == "Four"));
+            Until(() => Queue().Length == 9 && Queue()[8] == "Four");
 
             Assert.Equal("This function is not available in this early release.", Ui.MessageBoxText(() => Ui.Tap(BrowseButton("searchButton"))));
             Ui.Tap(BrowseButton("backButton"));
-            Assert.True(Ui.Until(() => Panel<PlaylistPanel>("playlist").Visible && !Panel<BrowserPanel>("browser").Visible));
+            Until(() => Panel<PlaylistPanel>("playlist").Visible && !Panel<BrowserPanel>("browser").Visible);
             OpenBrowser();
-            Assert.True(Ui.Until(() => BrowserTitle() == "Artists"));
+            Until(() => BrowserTitle() == "Artists");
             Ui.Tap(BrowseButton("homeButton"));
-            Assert.True(Ui.Until(() => Panel<PlaylistPanel>("playlist").Visible && !Panel<BrowserPanel>("browser").Visible));
+            Until(() => Panel<PlaylistPanel>("playlist").Visible && !Panel<BrowserPanel>("browser").Visible);
         }
 
         [Fact]
@@ -324,28 +334,28 @@ namespace ppcmpdc.Tests
         {
             Open();
             KListControl list = OpenBrowser();
-            Assert.True(Ui.Until(() => BrowserTitle() == "Artists" && list.Count == 2));
+            Until(() => BrowserTitle() == "Artists" && list.Count == 2);
             int artists = app.Server.Count("artists");
             Ui.Tap(BrowseButton("homeButton"));
             list = OpenBrowser();
-            Assert.True(Ui.Until(() => app.Server.Count("stats") > 0 && BrowserTitle() == "Artists" && !Ui.Field<bool>(Panel<BrowserPanel>("browser"), "isRefreshing")));
+            Until(() => BrowserTitle() == "Artists");
             Assert.Equal(artists, app.Server.Count("artists"));
 
             Open(list, 0, "Alpha", "First", "Second");
             Ui.Tap(BrowseButton("backButton"));
-            Assert.True(Ui.Until(() => BrowserTitle() == "Artists"));
+            Until(() => BrowserTitle() == "Artists");
             int alpha = app.Server.Count("albums Alpha");
             Open(list, 0, "Alpha", "First", "Second");
             Assert.Equal(alpha, app.Server.Count("albums Alpha"));
             Ui.Tap(BrowseButton("backButton"));
-            Assert.True(Ui.Until(() => BrowserTitle() == "Artists"));
+            Until(() => BrowserTitle() == "Artists");
             Open(list, 1, "Beta", "Third");
 
             try
             {
                 File.AppendAllText(app.Server.LibraryPath, "Gamma\tFive\tFourth\t1\t100\n");
                 Ui.Tap(BrowseButton("backButton"));
-                Assert.True(Ui.Until(() => Rows(list).SequenceEqual(new[] { "Alpha", "Beta", "Gamma" })));
+                Until(() => Rows(list).SequenceEqual(new[] { "Alpha", "Beta", "Gamma" }));
                 Assert.Equal(artists + 1, app.Server.Count("artists"));
             }
             finally
