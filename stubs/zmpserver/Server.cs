@@ -64,6 +64,18 @@ namespace zmpserver
         /// </summary>
         private void serve(TcpClient client)
         {
+            try
+            {
+                serveRequests(client);
+            }
+            catch (IOException)
+            {
+                // the client went away in the middle of a request or reply
+            }
+        }
+
+        private void serveRequests(TcpClient client)
+        {
             using (client)
             using (NetworkStream stream = client.GetStream())
             {
