@@ -48,15 +48,18 @@ namespace ppcmpdc
             String titleText = TitleText;
             Font textFont = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold);
             StringFormat sf = new StringFormat();
+            SolidBrush textBrush = new SolidBrush(ForeColor);
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
             // This bar has no button, so the title is centered across the full width.
             Rectangle titleRect = new Rectangle(0, 0, ClientRectangle.Width, ClientRectangle.Height);
-            graph.DrawString(titleText, textFont, new SolidBrush(ForeColor), titleRect, sf);
+            graph.DrawString(titleText, textFont, textBrush, titleRect, sf);
 
             e.Graphics.DrawImage(offscreen, 0, 0);
 
             textFont.Dispose();
+            sf.Dispose();
+            textBrush.Dispose();
             graph.Dispose();
             offscreen.Dispose();
         }

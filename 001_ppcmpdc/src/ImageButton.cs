@@ -86,6 +86,7 @@ namespace ppcmpdc
 			}
 
 			e.Graphics.DrawImage( m_bmpOffscreen, 0, 0 );
+			canvas.Dispose();
 
 			base.OnPaint (e);
 		}

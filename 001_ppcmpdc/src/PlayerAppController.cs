@@ -16,8 +16,8 @@ namespace ppcmpdc
         
         public static void startPlayerApp(Form parentForm) {
             PlayerAppController.parentForm = parentForm;
-            // While a process reference is held, later calls only replace the form to be shown.
-            if(playerappProcess == null) {
+            // While the launched player still runs, later calls only replace the form to be shown.
+            if(playerappProcess == null || playerappProcess.HasExited) {
                 ProcessStartInfo psi = new ProcessStartInfo();
                 psi.FileName = @"\Storage Card\Program Files\TCPMP\player.exe";
                 psi.Arguments = @"\Storage Card\minta.mp3";
@@ -32,8 +32,8 @@ namespace ppcmpdc
         }
 
         /// <summary>
-        /// The reference is cleared only if CloseMainWindow does not throw; afterwards
-        /// startPlayerApp may launch a new process.
+        /// The reference is cleared even if CloseMainWindow throws (the player has exited already);
+        /// afterwards startPlayerApp may launch a new process.
         /// </summary>
         public static void closePlayerApp() {
             if(playerappProcess != null) {
@@ -42,6 +42,7 @@ namespace ppcmpdc
                     playerappProcess = null;
                 }
                 catch {
+                    playerappProcess = null;
                 }
             }
         }

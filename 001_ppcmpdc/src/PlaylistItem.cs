@@ -42,7 +42,7 @@ namespace ppcmpdc
 			m_stringFormat = new StringFormat();
 			// A missing resource is ignored and leaves the bitmap null.
 			try {
-   	       		m_selectionBitmap = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("KList.Images.select.png-"));
+   	       		m_selectionBitmap = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("KList.Images.select.png"));
 			}
 			catch {
 			}

@@ -56,16 +56,19 @@ namespace ppcmpdc.Playlist
             String titleText = "Playlist";
             Font textFont = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold);
             StringFormat sf = new StringFormat();
+            SolidBrush textBrush = new SolidBrush(ForeColor);
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
             // The text rectangle leaves out the button, so the title is centered in the remaining
             // space.
             Rectangle titleRect = new Rectangle(0, 0, ClientRectangle.Width - clearButton.Width, ClientRectangle.Height);
-            graph.DrawString(titleText, textFont, new SolidBrush(ForeColor), titleRect, sf);
+            graph.DrawString(titleText, textFont, textBrush, titleRect, sf);
 
             e.Graphics.DrawImage(offscreen, 0, 0);
 
             textFont.Dispose();
+            sf.Dispose();
+            textBrush.Dispose();
             graph.Dispose();
             offscreen.Dispose();
         }

@@ -136,6 +136,8 @@ namespace zmpclientlib
                 {
                     // reset connecting state
                     connecting = false;
+                    // a failed attempt closes its socket
+                    if (!connected && clientSocket != null) clientSocket.Close();
                 }
             }
         }
@@ -225,11 +227,10 @@ namespace zmpclientlib
                 int numHeaderBytes = 0, numDataBytes = 0, dataLength = 0;
                 byte[] dataBytes = null;
                 // loop definitions
-                long millis0 = DateTime.Now.Millisecond;
+                long millis0 = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
                 long millis1 = millis0;
                 int dataReceived = 0;
-                // The loop ends on a stop request or when the (ms-component) idle gap exceeds
-                // Timeout.
+                // The loop ends on a stop request or when the idle gap exceeds Timeout ms.
                 while (!(stopRequested || ((millis1 - millis0) > Timeout)))
                 {
                     // set multi-usage flags
@@ -257,7 +258,7 @@ namespace zmpclientlib
                         responses.Add(command);
                         Log.appendln("<o]");
                         // delay timeout
-                        millis0 = DateTime.Now.Millisecond;
+                        millis0 = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
                         // reset flags to restart request processing immediately
                         responseReceived = true;
                     }
@@ -355,13 +356,13 @@ namespace zmpclientlib
                             }
                         }
                         // delay timeout
-                        millis0 = DateTime.Now.Millisecond;
+                        millis0 = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
                         // reset flags to restart request processing immediately
                         responseReceived = true;
                     }
                     // sleep until any data comes in
                     // set new loop time
-                    millis1 = DateTime.Now.Millisecond;
+                    millis1 = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
                     if (!responseReceived)
                     {
                         // Polls every 200 ms when idle instead of blocking in Read.

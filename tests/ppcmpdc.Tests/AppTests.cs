@@ -140,6 +140,13 @@ namespace ppcmpdc.Tests
                 Assert.Equal(expected, text);
                 Assert.True(form.Visible);
                 Assert.True(Panel<PlayerPanel>("player").Visible);
+
+                // once the server is there, the next poll connects and shows its status
+                app.Probe.repeat(true);
+                AppSettings.port = app.Server.Port;
+                Ui.Field<Timer>(Panel<PlayerPanel>("player"), "timer").Interval = 1000;
+                ToggleButton repeat = Ui.Field<ToggleButton>(Panel<PlayerPanel>("player"), "repeatButton");
+                Assert.True(Ui.Until(() => repeat.A));
             }
             finally
             {
@@ -222,6 +229,7 @@ namespace ppcmpdc.Tests
 
             TapRow(list, 1);
             Assert.Equal("Two", list.SelectedItem.Text);
+            Assert.NotNull(Ui.Field<System.Drawing.Bitmap>(typeof(PlaylistItem), "m_selectionBitmap"));
             Ui.Tap(PlaylistButton("upButton"));
             Until(() => Queue().SequenceEqual(new[] { "Two", "One", "Three" }) && Rows(list).SequenceEqual(Queue()) && list.SelectedIndex == 0);
 
@@ -329,6 +337,28 @@ namespace ppcmpdc.Tests
             Until(() => Panel<PlaylistPanel>("playlist").Visible && !Panel<BrowserPanel>("browser").Visible);
         }
 
+        /// <summary>
+        /// A tap that lands while a list is being fetched (its redraw waits for this thread) does
+        /// not change the level, so the next one opens the artist.
+        /// </summary>
+        [Fact]
+        public void Browser_DropsATapWhileAListIsBeingFetched()
+        {
+            Open();
+            KListControl list = OpenBrowser();
+            Until(() => BrowserTitle() == "Artists" && list.Count == 2);
+            if (list.SelectedIndex != 0)
+            {
+                TapRow(list, 0);
+            }
+            Ui.Tap(BrowseButton("homeButton"));
+            Ui.Tap(PlaylistButton("browseButton"));
+            System.Threading.Thread.Sleep(1000);
+            TapRow(list, 0);
+            Until(() => BrowserTitle() == "Artists");
+            Open(list, 0, "Alpha", "First", "Second");
+        }
+
         [Fact]
         public void Browser_RefetchesOnlyOnANewLibraryVersionOrAnotherArtist()
         {
@@ -353,10 +383,28 @@ namespace ppcmpdc.Tests
 
             try
             {
-                File.AppendAllText(app.Server.LibraryPath, "Gamma\tFive\tFourth\t1\t100\n");
+                File.AppendAllText(app.Server.LibraryPath, "Gamma\tFive\tFirst\t1\t100\n");
                 Ui.Tap(BrowseButton("backButton"));
                 Until(() => Rows(list).SequenceEqual(new[] { "Alpha", "Beta", "Gamma" }));
                 Assert.Equal(artists + 1, app.Server.Count("artists"));
+
+                // songs of an album of the same name by another artist, and after the library changed
+                Open(list, 0, "Alpha", "First", "Second");
+                Open(list, 0, "Alpha - First", "One", "Two");
+                Ui.Tap(BrowseButton("backButton"));
+                Until(() => BrowserTitle() == "Alpha");
+                Ui.Tap(BrowseButton("backButton"));
+                Until(() => BrowserTitle() == "Artists");
+                Open(list, 2, "Gamma", "First");
+                Open(list, 0, "Gamma - First", "Five");
+                File.AppendAllText(app.Server.LibraryPath, "Gamma\tSix\tFirst\t2\t100\n");
+                Ui.Tap(BrowseButton("backButton"));
+                Until(() => BrowserTitle() == "Gamma");
+                Open(list, 0, "Gamma - First", "Five", "Six");
+                Ui.Tap(BrowseButton("backButton"));
+                Until(() => BrowserTitle() == "Gamma");
+                Ui.Tap(BrowseButton("backButton"));
+                Until(() => BrowserTitle() == "Artists");
             }
             finally
             {

@@ -35,7 +35,9 @@ namespace ppcmpdc.Tests
                 Assert.True(Ui.Until(() => !client.isConnected()));
                 client.connect();
                 Assert.Equal("stop", Ui.Ask<StatusInfo>(client, client.status).get("state"));
-                client.disconnect();
+                // an idle connection closes after Timeout ms
+                client.Timeout = 1000;
+                Assert.True(Ui.Until(() => !client.isConnected(), 5000));
             }
         }
 

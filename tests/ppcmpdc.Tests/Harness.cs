@@ -104,6 +104,8 @@ namespace ppcmpdc.Tests
             AppSettings.host = "127.0.0.1";
             AppSettings.port = Server.Port;
             Probe = Server.Connect();
+            // kept open however long a test leaves it idle
+            Probe.Timeout = int.MaxValue;
         }
 
         public void Dispose()

@@ -24,6 +24,7 @@ namespace ppcmpdc.Browser
 		private static string currentAlbum;
 		private static string cachedArtist;
 		private static string cachedAlbum;
+		private static string cachedSongsArtist;
 
 		private BrowseInfoBarPanel browseInfoBarPanel1;
 		private Panel panel;
@@ -42,6 +43,7 @@ namespace ppcmpdc.Browser
 		/// </summary>
 		private static long lastArtistsVersion = -1;
 		private static long lastAlbumsVersion = -1;
+		private static long lastSongsVersion = -1;
 		
 		/// <summary>
 		/// True while a request chain is outstanding. It is cleared only in the reply callbacks,
@@ -71,7 +73,7 @@ namespace ppcmpdc.Browser
 			browseButtonPanel1.Location = new Point(0, ClientRectangle.Height - browseButtonPanel1.Height);
 			
 			panel = new Panel();		//a panel to hold 'kListControl1'
-			panel.Location = new Point(0, Settings.browser_buttonpanel_height);
+			panel.Location = new Point(0, browseInfoBarPanel1.Height);
 			panel.Size = new Size(ClientRectangle.Width, ClientRectangle.Height - browseInfoBarPanel1.Height - browseButtonPanel1.Height);
 			
 			kListControl1 = new KListControl();
@@ -168,15 +170,17 @@ namespace ppcmpdc.Browser
 						}
 					}
 					else if(status == Status.Songs) {
-						// Songs are fetched again only when the album name differs from the cached
-						// one or none is cached. dbVersion is not consulted at this level.
-						if(cachedAlbum != currentAlbum || String.IsNullOrEmpty(cachedAlbum)) {
+						// Songs are fetched again when the database version changed, when the
+						// artist or the album name differs from the cached one, or none is cached.
+						if(dbVersion != lastSongsVersion || cachedSongsArtist != currentArtist || cachedAlbum != currentAlbum || String.IsNullOrEmpty(cachedAlbum)) {
 							MainForm1.zmpClient.songs(currentArtist, currentAlbum, delegate(object songListResult) {
 								songs.Clear();
 								foreach(Song s in (Song[])songListResult) {
 									songs.Add(s);
 								}
 								cachedAlbum = currentAlbum;
+								cachedSongsArtist = currentArtist;
+								lastSongsVersion = dbVersion;
 								Invoke(new EventHandler(showSongs));
 								isRefreshing = false;
 							});
@@ -236,10 +240,14 @@ namespace ppcmpdc.Browser
 		
 		/// <summary>
 		/// A click drills down (artist to albums, album to songs) or, at song level, queues the
-		/// clicked song. Any exception here is swallowed.
+		/// clicked song. Any exception here is swallowed. While a list is being fetched the click
+		/// is dropped, as the list showing may not be the current level's.
 		/// </summary>
 		private void kListControl1_SelectedItemClicked(object sender, EventArgs e)
 		{
+			if(isRefreshing) {
+				return;
+			}
 			try {
 				string selectedString = (string)kListControl1.SelectedItem.Text;
 				switch(status) {
@@ -291,10 +299,14 @@ namespace ppcmpdc.Browser
 			
 		/// <summary>
 		/// Back climbs one level and clears the saved selection of the level being left, so
-		/// re-entering it starts without a selection. At the top level it hides the panel.
+		/// re-entering it starts without a selection. At the top level it hides the panel. While a
+		/// list is being fetched the level stays.
 		/// </summary>
 		private void browseButtonPanel1_BackButtonClick(object sender, EventArgs e)
 		{
+			if(isRefreshing && status != Status.Artists) {
+				return;
+			}
 			switch(status) {
 				case Status.Artists:
 					this.Visible = false;

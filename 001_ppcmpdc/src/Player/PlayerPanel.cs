@@ -159,7 +159,7 @@ namespace ppcmpdc.Player
 
 			this.Activated+=new MyPanelEventHandler(PlayerPanel_Activated);
 			// Stopping the timer here pauses polling while hidden. Becoming visible runs
-			// refreshInfo, which turns it back on when it finishes.
+			// refreshInfo, which turns it back on.
 			this.Deactivated+=new MyPanelEventHandler(PlayerPanel_Deactivated);
 		}
 
@@ -188,12 +188,14 @@ namespace ppcmpdc.Player
 
 		private void timer_Tick(object sender, EventArgs e)
 		{
+			// A request still unanswered after a whole interval is given up.
+			isRefreshing = false;
 			refreshInfo();
 		}
 
 		/// <summary>
 		/// Allows only one status request in flight. Calls made during a refresh are skipped. Every
-		/// completion path clears isRefreshing and re-enables the timer.
+		/// completion path clears isRefreshing, and so does the next tick when no reply comes.
 		/// </summary>
 		private void refreshInfo()
 		{
@@ -203,13 +205,14 @@ namespace ppcmpdc.Player
 			{
 				isRefreshing = true;
 				// Letiltjuk a timert, hogy ne fussunk ossze out of order esemenyekekkel
-				// Kesobb az esemenykezelok (statusinforeceived es songinforeceived jelentkezik ohajjal ezert majd visszaadjuk a lehetoseget
-				// a sajat timerunkon keresztul a frissitesre
 				timer.Enabled = false;
 
 				// Invoke runs the handler on the UI thread, where the controls may be touched.
 				MainForm1.zmpClient.status(new CommandCallback( statusInfoResult => {Invoke(new EsemenyKezelo(statusInfoReceived), new object[1]{statusInfoResult});} ));
 			}
+			// The timer restarts once the request is out (after any connect error shown), so a
+			// server that is unreachable or a reply that never arrives is asked again at the next tick.
+			timer.Enabled = true;
 		}
 
 		private void statusInfoReceived(object statusInfoResult)
@@ -282,6 +285,8 @@ namespace ppcmpdc.Player
 		private void albumArtReceived(object result)
 		{
 			Image image = (Image)result;
+			// the cover it replaces is drawn no more
+			if (albumArt != null) albumArt.Dispose();
 			AlbumArt = image;
 		}
 
@@ -387,10 +392,14 @@ namespace ppcmpdc.Player
 			int songinfo_y = Math.Min(this.ClientRectangle.Height - playerButtonPanel.Height - Settings.player_songinfo_height, albartY + Settings.player_albumart_height + Settings.player_spacing);
 			
 			Brush brush = new SolidBrush(Settings.player_textcolor);
+			Font boldFont = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold), regularFont = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Regular);
 			// The text area is split into three rows, each a third of player_songinfo_height.
-			canvas.DrawString(title,  new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold), brush, new Rectangle(songinfo_x, songinfo_y, songinfo_width, Settings.player_songinfo_height / 3));
-			canvas.DrawString(album, new Font(FontFamily.GenericSansSerif, 12,FontStyle.Regular), brush, new Rectangle(songinfo_x, songinfo_y + (Settings.player_songinfo_height / 3), songinfo_width, Settings.player_songinfo_height / 3));
-			canvas.DrawString(artist, new Font(FontFamily.GenericSansSerif, 12, FontStyle.Regular), brush, new Rectangle(songinfo_x, songinfo_y + (Settings.player_songinfo_height / 3) * 2, songinfo_width, Settings.player_songinfo_height / 3));
+			canvas.DrawString(title,  boldFont, brush, new Rectangle(songinfo_x, songinfo_y, songinfo_width, Settings.player_songinfo_height / 3));
+			canvas.DrawString(album, regularFont, brush, new Rectangle(songinfo_x, songinfo_y + (Settings.player_songinfo_height / 3), songinfo_width, Settings.player_songinfo_height / 3));
+			canvas.DrawString(artist, regularFont, brush, new Rectangle(songinfo_x, songinfo_y + (Settings.player_songinfo_height / 3) * 2, songinfo_width, Settings.player_songinfo_height / 3));
+			brush.Dispose();
+			boldFont.Dispose();
+			regularFont.Dispose();
 			
             e.Graphics.DrawImage(bmpOffScreen, 0, 0);
 
