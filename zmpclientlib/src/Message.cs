@@ -27,7 +27,7 @@ namespace zmpclientlib
 
         #endregion
 
-        #region " Proeprties "
+        #region " Properties "
 
         public MessageHeader MessageHeader
         {

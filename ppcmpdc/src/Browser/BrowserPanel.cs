@@ -249,7 +249,7 @@ namespace ppcmpdc.Browser
 				return;
 			}
 			try {
-				string selectedString = (string)kListControl1.SelectedItem.Text;
+				string selectedString = kListControl1.SelectedItem.Text;
 				switch(status) {
 					case Status.Artists:
 						currentArtist = selectedString;

@@ -79,7 +79,7 @@ namespace ppcmpdc.Playlist
             playlistTitleBarPanel1.ClearButtonClick += new ppcmpdc.Playlist.PlaylistTitleBarPanel.ButtonClickEventHandler(playlistTitleBarPanel1_ClearButtonClick);
             kListControl1.SelectedItemChanged += new KListControl.OnSelectedItemChanged(kListControl1_SelectedItemChanged);
             kListControl1.SelectedItemClicked += new KListControl.OnSelectedItemClicked(kListControl1_SelectedItemClicked);
-            this.Resize += new System.EventHandler(PlaylistForm_Resize);
+            this.Resize += new System.EventHandler(PlaylistPanel_Resize);
             this.Activated += new ppcmpdc.MyPanel.MyPanelEventHandler(PlaylistPanel_Activated);
             #endregion
         }
@@ -88,7 +88,7 @@ namespace ppcmpdc.Playlist
         /// Only widths and the button bar position change; the bar heights stay fixed, so the list
         /// panel absorbs all vertical change.
         /// </summary>
-        void PlaylistForm_Resize(object sender, EventArgs e)
+        void PlaylistPanel_Resize(object sender, EventArgs e)
         {
             playlistTitleBarPanel1.Size = new Size(ClientRectangle.Width, playlistTitleBarPanel1.Height);
             playlistButtonPanel1.Size = new Size(ClientRectangle.Width, playlistButtonPanel1.Height);

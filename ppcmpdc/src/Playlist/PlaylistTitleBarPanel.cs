@@ -22,10 +22,10 @@ namespace ppcmpdc.Playlist
             // button at the right edge.
             clearButton.Location = new Point(ClientRectangle.Width - clearButton.Width, 0);
             Controls.Add(clearButton);
-            clearButton.Click += new EventHandler(imageButton1_Click);
+            clearButton.Click += new EventHandler(clearButton_Click);
         }
 
-        private void imageButton1_Click(Object sender, EventArgs e)
+        private void clearButton_Click(Object sender, EventArgs e)
         {
             if (ClearButtonClick != null)
                 ClearButtonClick(this, e);
