@@ -109,7 +109,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job1_StartReadsTheSettingsFileAndPollsTheServer()
+        public void StartReadsTheSettingsFileAndPollsTheServer()
         {
             using (ServerProcess server = new ServerProcess())
             {
@@ -129,7 +129,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job1_NoServerShowsTheErrorAndStillOpens()
+        public void NoServerShowsTheErrorAndStillOpens()
         {
             int port = ServerProcess.FreePort();
             string expected = Assert.Throws<ZMPClientException>(() => new ClientThread("127.0.0.1", port).connect()).Message;
@@ -155,7 +155,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job2_PlayerShowsTheCurrentSongAndCover()
+        public void PlayerShowsTheCurrentSongAndCover()
         {
             app.Probe.add(1);
             app.Probe.add(2);
@@ -178,7 +178,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job3_TransportButtonsDriveTheServer()
+        public void TransportButtonsDriveTheServer()
         {
             Open(1, 2, 3);
             ToggleButton playstop = (ToggleButton)PlayerButton("playstopButton");
@@ -193,7 +193,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job4_RepeatAndRandomToggle()
+        public void RepeatAndRandomToggle()
         {
             Open();
             PlayerPanel player = Panel<PlayerPanel>("player");
@@ -208,7 +208,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job5_ExitClosesDisconnectsAndSavesTheSettings()
+        public void ExitClosesDisconnectsAndSavesTheSettings()
         {
             Open();
             string config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
@@ -221,7 +221,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job6_PlaylistScreen()
+        public void PlaylistScreen()
         {
             Open(1, 2, 3);
             KListControl list = OpenPlaylist();
@@ -300,7 +300,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job7_LibraryBrowser()
+        public void LibraryBrowser()
         {
             Open();
             KListControl list = OpenBrowser();

@@ -24,7 +24,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job8_ConnectIsConnectedAndDisconnect()
+        public void ConnectIsConnectedAndDisconnect()
         {
             using (ServerProcess server = new ServerProcess())
             {
@@ -42,7 +42,7 @@ namespace ppcmpdc.Tests
         }
 
         [Fact]
-        public void Job9_PausePingAndShutdown()
+        public void PausePingAndShutdown()
         {
             using (ServerProcess server = new ServerProcess())
             {
